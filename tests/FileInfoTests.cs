@@ -7,7 +7,8 @@ using System.Text.RegularExpressions;
 using Xunit;
 
 namespace Tests {
-    // One built program, started as its users start it, with its stdin open and its lines read with a time limit.
+    // One built program, started as its users start it, with its stdin open and its lines read with a time limit,
+    // in a time zone other than UTC.
     class Run {
         public Process process;
         public List<string> seen = new List<string>();
@@ -15,6 +16,7 @@ namespace Tests {
 
         public Run(string program, params string[] args) {
             ProcessStartInfo info = new ProcessStartInfo("dotnet") { RedirectStandardInput = true, RedirectStandardOutput = true };
+            info.Environment["TZ"] = "Asia/Tokyo";
             info.ArgumentList.Add(Path.Combine(AppContext.BaseDirectory, program + ".dll"));
             foreach (string arg in args) {
                 info.ArgumentList.Add(arg);
@@ -48,17 +50,17 @@ namespace Tests {
     public class FileInfoTests {
         [Fact]
         public void InfoAnswersFileFolderAndMissingPathThenQuits() {
-            string folder = Path.Combine(Directory.CreateTempSubdirectory().FullName, "a b");
+            string folder = Path.Combine(Directory.CreateTempSubdirectory().FullName, "a b&c");
             string file = Path.Combine(folder, "f.txt");
             Directory.CreateDirectory(folder);
             File.WriteAllText(file, "hello");
-            string escaped = folder.Replace("/", "%5C").Replace(" ", "%20");
+            string escaped = folder.Replace("/", "%5C").Replace(" ", "%20").Replace("&", "%26");
             Run run = new Run("FileInfo");
 
             run.process.StandardInput.WriteLine("showdirs " + folder);
             run.process.StandardInput.WriteLine("info " + file.Replace(" ", "%20"));
             Assert.Equal(String.Format("<file inode=\"{0}\" created=\"{1}\" modified=\"{2}\" size=\"5\">{3}%5Cf.txt</file>",
-                Run.inode(file), Run.ms(File.GetCreationTime(file)), Run.ms(File.GetLastWriteTime(file)), escaped), run.expect(""));
+                Run.inode(file), Run.ms(File.GetCreationTimeUtc(file)), Run.ms(File.GetLastWriteTimeUtc(file)), escaped), run.expect(""));
 
             run.process.StandardInput.WriteLine("info " + folder.Replace(" ", "%20"));
             Assert.Matches("^<folder inode=\"" + Run.inode(folder) + "\" created=\"\\d+\" modified=\"\\d+\" size=\"0\">" + escaped + "</folder>$", run.expect(""));

@@ -33,13 +33,13 @@ namespace Tests
             run.expect("^<event action=\"created\" type=\"folder\" id=\"" + Run.inode(sub) + "\" name=\"sub\" path=\"" + sub + "\" oldpath=\"\" created=\"\\d+\" modified=\"\\d+\" size=\"0\"/>$");
             File.WriteAllText(file, "hello");
             run.expect("^<event action=\"created\" type=\"file\" id=\"" + Run.inode(file) + "\" name=\"sub/a.txt\" path=\"" + file + "\"");
-            run.expect("^<event action=\"changed\" type=\"file\" .* modified=\"" + Run.ms(File.GetLastWriteTime(file)) + "\" size=\"5\"/>$");
+            run.expect("^<event action=\"changed\" type=\"file\" .* modified=\"" + Run.ms(File.GetLastWriteTimeUtc(file)) + "\" size=\"5\"/>$");
 
             File.WriteAllText(Path.Combine(folder, "other.log"), "x");
-            File.Move(file, Path.Combine(sub, "b c.txt"));
-            run.expect("^<event action=\"renamed\" type=\"file\" .* name=\"sub/b%20c.txt\" path=\"" + sub + "/b%20c.txt\" oldpath=\"" + file + "\"");
-            File.Delete(Path.Combine(sub, "b c.txt"));
-            run.expect("^<event action=\"deleted\" type=\"\" id=\"\" name=\"sub/b%20c.txt\" path=\"" + sub + "/b%20c.txt\" oldpath=\"\" created=\"\" modified=\"\" size=\"\"/>$");
+            File.Move(file, Path.Combine(sub, "b c&d.txt"));
+            run.expect("^<event action=\"renamed\" type=\"file\" .* name=\"sub/b%20c%26d.txt\" path=\"" + sub + "/b%20c%26d.txt\" oldpath=\"" + file + "\"");
+            File.Delete(Path.Combine(sub, "b c&d.txt"));
+            run.expect("^<event action=\"deleted\" type=\"\" id=\"\" name=\"sub/b%20c%26d.txt\" path=\"" + sub + "/b%20c%26d.txt\" oldpath=\"\" created=\"\" modified=\"\" size=\"\"/>$");
 
             quit(run);
             Assert.DoesNotContain(run.seen, line => line.Contains("other.log"));
@@ -60,6 +60,24 @@ namespace Tests
 
             quit(run);
             Assert.DoesNotContain(run.seen, line => line.Contains("action=\"changed\"") || line.Contains("type=\"folder\""));
+        }
+
+        [Fact]
+        public void GoesOnAfterShortLivedFilesAndEndsWhenInputCloses()
+        {
+            string folder = Directory.CreateTempSubdirectory().FullName;
+            Run run = watch(folder);
+
+            for (int i = 0; i < 2000; i++)
+            {
+                File.WriteAllText(Path.Combine(folder, "temp.txt"), "x");
+                File.Delete(Path.Combine(folder, "temp.txt"));
+            }
+            File.WriteAllText(Path.Combine(folder, "last.txt"), "x");
+            run.expect("action=\"created\" .* name=\"last.txt\"");
+
+            run.process.StandardInput.Close();
+            Assert.True(run.process.WaitForExit(10000));
         }
 
         [Fact]

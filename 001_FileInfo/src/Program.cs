@@ -45,22 +45,22 @@ namespace FileInfo {
                     path = path.Replace('/', '\\');
                     Delimon.Win32.IO.FileInfo fileInfo = getFileInfo(path);
                     if (!fileInfo.Exists) {
-                        Console.WriteLine("<notfound>" + (ExitedUnexpectedly ? Uri.EscapeUriString(path) : path) + "</notfound>");
+                        Console.WriteLine("<notfound>" + (ExitedUnexpectedly ? Uri.EscapeUriString(path).Replace("&", "%26") : path) + "</notfound>");
                         break;
                     }
                     format = isDir(path) ? formatFolder : formatFile;
                     string id = getFileID(path);
 
-                    TimeSpan span = fileInfo.CreationTime - new DateTime(1970, 1, 1);
+                    TimeSpan span = fileInfo.CreationTime.ToUniversalTime() - new DateTime(1970, 1, 1);
                     string created = Convert.ToString((long)span.TotalMilliseconds);
 
-                    span = fileInfo.LastWriteTime - new DateTime(1970, 1, 1);
+                    span = fileInfo.LastWriteTime.ToUniversalTime() - new DateTime(1970, 1, 1);
                     string modified = Convert.ToString((long)span.TotalMilliseconds);
 
                     string size = Convert.ToString(fileInfo.Length);
 
                     string result;
-                    result = String.Format(format, (ExitedUnexpectedly ? Uri.EscapeUriString(path) : path), id, created, modified, size);
+                    result = String.Format(format, (ExitedUnexpectedly ? Uri.EscapeUriString(path).Replace("&", "%26") : path), id, created, modified, size);
 
                     Console.WriteLine(result);
                     break;
@@ -94,7 +94,7 @@ namespace FileInfo {
         }
 
         static void CurrentDomain_UnhandledException(object sender, System.UnhandledExceptionEventArgs e) {
-            Console.WriteLine("<fatal type=\"exception\">{0}</fatal>", Uri.EscapeUriString((e.ExceptionObject as Exception).Message));
+            Console.WriteLine("<fatal type=\"exception\">{0}</fatal>", Uri.EscapeUriString((e.ExceptionObject as Exception).Message).Replace("&", "%26"));
             Console.WriteLine("<fatal type=\"stacktrace\">{0}</fatal>", Uri.EscapeUriString((e.ExceptionObject as Exception).StackTrace));
         }
     }

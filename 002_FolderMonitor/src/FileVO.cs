@@ -42,7 +42,7 @@ namespace FolderMonitor
                 return _obj["type"];
             }
             set {
-                _obj.Add("type", value);
+                _obj["type"] = value;
             }
         }
 
@@ -57,7 +57,7 @@ namespace FolderMonitor
                 return _obj["name"];
             }
             set {
-                _obj.Add("name", value);
+                _obj["name"] = value;
             }
         }
 
@@ -72,7 +72,7 @@ namespace FolderMonitor
                 return _obj["path"];
             }
             set {
-                _obj.Add("path", value);
+                _obj["path"] = value;
             }
         }
 
@@ -87,7 +87,7 @@ namespace FolderMonitor
                 return _obj["oldpath"];
             }
             set {
-                _obj.Add("oldpath", value);
+                _obj["oldpath"] = value;
             }
         }
 
@@ -102,7 +102,7 @@ namespace FolderMonitor
                 return _obj["action"];
             }
             set {
-                _obj.Add("action", value);
+                _obj["action"] = value;
             }
         }
 

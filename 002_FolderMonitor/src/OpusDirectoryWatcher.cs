@@ -35,11 +35,11 @@ namespace FolderMonitor
         {
             FileVO file = new FileVO(new Dictionary<string, string>());
             file.action = e.ChangeType.ToString().ToLower();
-            file.name = Uri.EscapeUriString(e.Name);
-            file.path = Uri.EscapeUriString(e.FullPath);
+            file.name = Uri.EscapeUriString(e.Name).Replace("&", "%26");
+            file.path = Uri.EscapeUriString(e.FullPath).Replace("&", "%26");
             if (e is RenamedEventArgs)
             {
-                file.oldPath = Uri.EscapeUriString(((RenamedEventArgs)e).OldFullPath);
+                file.oldPath = Uri.EscapeUriString(((RenamedEventArgs)e).OldFullPath).Replace("&", "%26");
             }
 
             FileSystemInfo info = new DirectoryInfo(e.FullPath);
@@ -50,9 +50,16 @@ namespace FolderMonitor
             if (info.Exists)
             {
                 file.type = info is DirectoryInfo ? "folder" : "file";
-                file.id = FileInfo.DirectoryHelper.getFolderId(e.FullPath);
-                file.created = Convert.ToString((long)(info.CreationTime - new DateTime(1970, 1, 1)).TotalMilliseconds);
-                file.modified = Convert.ToString((long)(info.LastWriteTime - new DateTime(1970, 1, 1)).TotalMilliseconds);
+                try
+                {
+                    file.id = FileInfo.DirectoryHelper.getFolderId(e.FullPath);
+                }
+                catch (InvalidOperationException)
+                {
+                    // The entry went away since Exists was read: no id, and the watcher goes on.
+                }
+                file.created = Convert.ToString((long)(info.CreationTimeUtc - new DateTime(1970, 1, 1)).TotalMilliseconds);
+                file.modified = Convert.ToString((long)(info.LastWriteTimeUtc - new DateTime(1970, 1, 1)).TotalMilliseconds);
                 file.size = info is DirectoryInfo ? "0" : Convert.ToString(((System.IO.FileInfo)info).Length);
             }
 

@@ -18,7 +18,7 @@ namespace FolderMonitor
             if (args.Length < 1)
             {
                 Console.WriteLine("<error>No path provided.</error>");
-                while (Console.Read() != 'q') ;
+                while (Console.Read() is not ('q' or -1)) ;
                 return;
             }
 
@@ -50,12 +50,12 @@ namespace FolderMonitor
             OpusDirectoryWatcher opusmac = new OpusDirectoryWatcher(args[0], recursive, bDir, filters, doNotWatch);
             opusmac.EnableRaisingEvents = true;
             
-            while (Console.Read() != 'q') ;
+            while (Console.Read() is not ('q' or -1)) ;
         }
 
         static void CurrentDomain_UnhandledException(object sender, UnhandledExceptionEventArgs e)
         {
-            Console.WriteLine("<fatal type=\"exception\">{0}</fatal>", Uri.EscapeUriString((e.ExceptionObject as Exception).Message));
+            Console.WriteLine("<fatal type=\"exception\">{0}</fatal>", Uri.EscapeUriString((e.ExceptionObject as Exception).Message).Replace("&", "%26"));
             Console.WriteLine("<fatal type=\"stacktrace\">{0}</fatal>", Uri.EscapeUriString((e.ExceptionObject as Exception).StackTrace));
         }
     }
