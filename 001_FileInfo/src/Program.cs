@@ -14,7 +14,7 @@ namespace FileInfo {
 
             Console.OutputEncoding = System.Text.Encoding.UTF8;
 
-            bool ExitedUnexpectedly = true;
+            bool uriEscaped = true;
 
             string line;
             string mode;
@@ -37,7 +37,7 @@ namespace FileInfo {
                     break;
                 case "info":
                     string path;
-                    if (!ExitedUnexpectedly) {
+                    if (!uriEscaped) {
                         path = lineSplit[1];
                     } else {
                         path = Uri.UnescapeDataString(lineSplit[1]);
@@ -45,7 +45,7 @@ namespace FileInfo {
                     path = path.Replace('/', '\\');
                     Delimon.Win32.IO.FileInfo fileInfo = getFileInfo(path);
                     if (!fileInfo.Exists) {
-                        Console.WriteLine("<notfound>" + (ExitedUnexpectedly ? Uri.EscapeUriString(path).Replace("&", "%26") : path) + "</notfound>");
+                        Console.WriteLine("<notfound>" + (uriEscaped ? Uri.EscapeUriString(path).Replace("&", "%26") : path) + "</notfound>");
                         break;
                     }
                     format = isDir(path) ? formatFolder : formatFile;
@@ -60,7 +60,7 @@ namespace FileInfo {
                     string size = Convert.ToString(fileInfo.Length);
 
                     string result;
-                    result = String.Format(format, (ExitedUnexpectedly ? Uri.EscapeUriString(path).Replace("&", "%26") : path), id, created, modified, size);
+                    result = String.Format(format, (uriEscaped ? Uri.EscapeUriString(path).Replace("&", "%26") : path), id, created, modified, size);
 
                     Console.WriteLine(result);
                     break;
