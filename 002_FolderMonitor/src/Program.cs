@@ -47,8 +47,8 @@ namespace FolderMonitor
             }
 
             // Create it
-            OpusDirectoryWatcher opusmac = new OpusDirectoryWatcher(args[0], recursive, bDir, filters, doNotWatch);
-            opusmac.EnableRaisingEvents = true;
+            OpusDirectoryWatcher watcher = new OpusDirectoryWatcher(args[0], recursive, bDir, filters, doNotWatch);
+            watcher.EnableRaisingEvents = true;
             
             while (Console.Read() is not ('q' or -1)) ;
         }
