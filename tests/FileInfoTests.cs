@@ -43,7 +43,7 @@ namespace Tests {
         }
 
         public static long ms(DateTime time) {
-            return (long)(time - new DateTime(1970, 1, 1)).TotalMilliseconds;
+            return (long)(time - DateTime.UnixEpoch).TotalMilliseconds;
         }
     }
 

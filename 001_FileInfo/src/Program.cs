@@ -51,10 +51,10 @@ namespace FileInfo {
                     format = isDir(path) ? formatFolder : formatFile;
                     string id = getFileID(path);
 
-                    TimeSpan span = fileInfo.CreationTime.ToUniversalTime() - new DateTime(1970, 1, 1);
+                    TimeSpan span = fileInfo.CreationTime.ToUniversalTime() - DateTime.UnixEpoch;
                     string created = Convert.ToString((long)span.TotalMilliseconds);
 
-                    span = fileInfo.LastWriteTime.ToUniversalTime() - new DateTime(1970, 1, 1);
+                    span = fileInfo.LastWriteTime.ToUniversalTime() - DateTime.UnixEpoch;
                     string modified = Convert.ToString((long)span.TotalMilliseconds);
 
                     string size = Convert.ToString(fileInfo.Length);

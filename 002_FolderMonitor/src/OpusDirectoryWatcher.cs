@@ -58,8 +58,8 @@ namespace FolderMonitor
                 {
                     // The entry went away since Exists was read: no id, and the watcher goes on.
                 }
-                file.created = Convert.ToString((long)(info.CreationTimeUtc - new DateTime(1970, 1, 1)).TotalMilliseconds);
-                file.modified = Convert.ToString((long)(info.LastWriteTimeUtc - new DateTime(1970, 1, 1)).TotalMilliseconds);
+                file.created = Convert.ToString((long)(info.CreationTimeUtc - DateTime.UnixEpoch).TotalMilliseconds);
+                file.modified = Convert.ToString((long)(info.LastWriteTimeUtc - DateTime.UnixEpoch).TotalMilliseconds);
                 file.size = info is DirectoryInfo ? "0" : Convert.ToString(((System.IO.FileInfo)info).Length);
             }
 
