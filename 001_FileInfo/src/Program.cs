@@ -69,13 +69,11 @@ namespace FileInfo {
         }
 
         private static string getFileID(string path) {
-            string id = DirectoryHelper.getFolderId(path);
-            return id;
+            return DirectoryHelper.getFolderId(path);
         }
 
         private static Delimon.Win32.IO.FileInfo getFileInfo(string path) {
-            Delimon.Win32.IO.FileInfo fileInfo = new Delimon.Win32.IO.FileInfo(path);
-            return fileInfo;
+            return new Delimon.Win32.IO.FileInfo(path);
         }
 
         static bool isDir(string path) {
